@@ -6,7 +6,6 @@ using UnityEngine.Android;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.iOS;
 
 public class GPStracker:MonoBehaviour {
 	//Main GPStracker script, Go through each line carefully!
@@ -188,7 +187,7 @@ public class GPStracker:MonoBehaviour {
 		form.AddField("Lon",Input.location.lastData.longitude.ToString());
 		form.AddField("Lat",Input.location.lastData.latitude.ToString());
 		form.AddField("MaxData",GPSuser.MaxData); //MAX DATA POINTS
-		UnityWebRequest www = UnityWebRequest.Post("https://tracker.example/Database/GPStracker/SaveData.php",form);
+		UnityWebRequest www = UnityWebRequest.Post(GPSuser.Server + "SaveData.php",form);
 		yield return www.SendWebRequest();
 		if (www.downloadHandler.text.Split('\n')[0] == "0") {
 			if (DoDebug) {

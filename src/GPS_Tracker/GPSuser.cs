@@ -15,6 +15,8 @@ public class GPSuser:MonoBehaviour {
 
 	public static int MaxData = 10;
 
+	public static string Server = "https://tracker.example/Database/GPStracker/"; //Base address of Login.php and SaveData.php
+
 	public static bool LoginIsDone = false;
 
 	public IEnumerator LogIn(string Username, string Password) {
@@ -23,7 +25,7 @@ public class GPSuser:MonoBehaviour {
 		WWWForm form = new WWWForm();
 		form.AddField("Username",Username);
 		form.AddField("Password",Password);
-		UnityWebRequest www = UnityWebRequest.Post("https://tracker.example/Database/GPStracker/Login.php",form);
+		UnityWebRequest www = UnityWebRequest.Post(Server + "Login.php",form);
 		yield return www.SendWebRequest();
 		string[] returnarray = www.downloadHandler.text.Split('\n');
 		if (returnarray[0] == "0") {
