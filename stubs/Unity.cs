@@ -51,11 +51,11 @@ namespace UnityEngine {
 		public static int NextScene = -1;
 		public static List<MonoBehaviour> Fresh = new List<MonoBehaviour>();
 		private static List<MonoBehaviour> live = new List<MonoBehaviour>();
-		private static List<Routine> routines = new List<Routine>();
+		public static List<Routine> routines = new List<Routine>();
 		private static int frame;
 		private static float now;
 
-		private class Routine {
+		public class Routine {
 			public IEnumerator body;
 			public int frame;
 			public float at;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -38,9 +39,11 @@ public class Jobs {
 
 	[Fact]
 	public void LogInWithValues() {
+		CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
 		Run("values bob[STOP]hunter2", "wait 2");
 		Assert.Equal("Bob", GPSuser.Name);
 		Assert.Equal(2, GPSuser.ID);
+		Assert.Equal(2.5f, GPSuser.TimeBetweenUploads);
 		Assert.NotNull(Player.Tracker);
 	}
 
@@ -61,7 +64,8 @@ public class Jobs {
 
 	[Fact]
 	public void Upload() {
-		Track("fix 60.17 24.94 12", "wait 6");
+		CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+		Track("fix 60,17 24,94 12", "wait 6");
 		Assert.Equal(2, TrackerServer.Points[1].Count);
 		Run("fix 61 25 0", "wait 11");
 		Assert.Equal(new string[] { "24.94 60.17", "25 61", "25 61" }, TrackerServer.Points[1]);
@@ -76,6 +80,8 @@ public class Jobs {
 		Assert.StartsWith("[tracker] GPS Disabled", Track("fix 1 2 3", "set NewDebug false", "gps off"));
 		Assert.True(Player.Tracker.RetryButton.interactable);
 		Assert.StartsWith("[tracker] GPS Serivice Stopped", Run("gps on"));
+		Run("set AutoResetAndQuitOnStop true", "gps off", "wait 3");
+		Assert.Single(Engine.routines);
 	}
 
 	[Fact]

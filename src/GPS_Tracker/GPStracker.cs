@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using UnityEngine.Android;
@@ -143,6 +144,7 @@ public class GPStracker:MonoBehaviour {
 			return;
 		}
 		if (Input.location.isEnabledByUser == false) {
+			bool wasStopped = Input.location.status == LocationServiceStatus.Stopped;
 			Input.location.Stop();
 			if (DoDebug) {
 				UploadString = "GPS Disabled";
@@ -156,7 +158,7 @@ public class GPStracker:MonoBehaviour {
 			}
 			if (RetryButton && !AutoResetAndQuitOnStop)
 				RetryButton.interactable = true;
-			else
+			else if (!wasStopped)
 				StartCoroutine(Start());
 		} else if (Input.location.status == LocationServiceStatus.Stopped) {
 			Input.location.Stop();
@@ -184,8 +186,8 @@ public class GPStracker:MonoBehaviour {
 		Debug.Log("Uploading");
 		WWWForm form = new WWWForm();
 		form.AddField("ID", GPSuser.ID);
-		form.AddField("Lon",Input.location.lastData.longitude.ToString());
-		form.AddField("Lat",Input.location.lastData.latitude.ToString());
+		form.AddField("Lon",Input.location.lastData.longitude.ToString(CultureInfo.InvariantCulture));
+		form.AddField("Lat",Input.location.lastData.latitude.ToString(CultureInfo.InvariantCulture));
 		form.AddField("MaxData",GPSuser.MaxData); //MAX DATA POINTS
 		UnityWebRequest www = UnityWebRequest.Post(GPSuser.Server + "SaveData.php",form);
 		yield return www.SendWebRequest();

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -31,7 +32,7 @@ public class GPSuser:MonoBehaviour {
 		if (returnarray[0] == "0") {
 			ID = int.Parse(returnarray[1]);
 			Name = returnarray[2];
-			TimeBetweenUploads = float.Parse(returnarray[3]);
+			TimeBetweenUploads = float.Parse(returnarray[3], CultureInfo.InvariantCulture);
 			MaxData = int.Parse(returnarray[4]);
 			Debug.Log("Login Succesful, " + Name);
 			LoginState = "Login Succesful, " + Name;
