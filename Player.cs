@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Player {
 	public static GPSLogin Login;
 	public static GPStracker Tracker;
-	public static TEMPOARYAVATARCODE Avatar;
+	public static AvatarToGPStracker Avatar;
 
 	public static void Main(string[] args) {
 		if (args.Length > 0)
@@ -35,7 +35,7 @@ public static class Player {
 
 	public static void Build(int scene) {
 		GameObject o = new GameObject();
-		Avatar = o.AddComponent<TEMPOARYAVATARCODE>();
+		Avatar = o.AddComponent<AvatarToGPStracker>();
 		Login = null;
 		Tracker = null;
 		if (scene == 0) {
@@ -111,6 +111,6 @@ public static class Player {
 		if (Login)
 			return "[login] " + Login.DebugText.text;
 		return "[tracker] " + Tracker.DebugText.text + "\n" + Tracker.UploadText.text + "\nRetry: " + Tracker.RetryButton.interactable
-			+ ", Stop: " + Tracker.StopButton.interactable + ", avatar " + Array.IndexOf(TEMPOARYAVATARCODE.Sprites, Avatar.AvatarImage.sprite);
+			+ ", Stop: " + Tracker.StopButton.interactable + ", avatar " + Array.IndexOf(AvatarToGPStracker.Sprites, Avatar.AvatarImage.sprite);
 	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class TEMPOARYAVATARCODE:MonoBehaviour {
+public class AvatarToGPStracker:MonoBehaviour {
 	//Sets Players avatar
 	public Image AvatarImage;
 
