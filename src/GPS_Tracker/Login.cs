@@ -20,16 +20,16 @@ public class GPSLogin:MonoBehaviour {
 
 	public IEnumerator SubmitEnumerator(string Name = null, string Pass = null) {
 		GPSuser.LoginIsDone = false;
-		GPSuser i;
+		GPSuser user;
 		if (gameObject.GetComponent<GPSuser>()) {
-			i = gameObject.GetComponent<GPSuser>();
+			user = gameObject.GetComponent<GPSuser>();
 		} else {
-			i = gameObject.AddComponent<GPSuser>();
+			user = gameObject.AddComponent<GPSuser>();
 		}
 		if (Name == null || Pass == null) {
-			StartCoroutine(i.LogIn(NameInput.text,PassInput.text));
+			StartCoroutine(user.LogIn(NameInput.text,PassInput.text));
 		} else {
-			StartCoroutine(i.LogIn(Name,Pass));
+			StartCoroutine(user.LogIn(Name,Pass));
 		}
 		while(!GPSuser.LoginIsDone) {
 			yield return new WaitForSeconds(1);
